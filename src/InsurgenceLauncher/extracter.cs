@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Windows.Forms;
+using System.Threading;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using InsurgenceLauncher.Core;
+using CSharpAnalytics;
+using CSharpAnalytics.Activities;
+namespace InsurgenceLauncher
+{
+    public class Extracter
+    {
+        mainForm thisForme;
+        Handler handler;
+        int ExtractAttempts;
+        public Extracter(mainForm form, Handler handler_)
+        {
+            this.thisForme = form;
+            this.handler = handler_;
+        }
+
+        public void extractZip(string loc, string version, string originalname, string type)
+        {
+            List<string> Copydata = new List<string> { loc, version, originalname, type };
+            StringCollection coll = new StringCollection();
+            coll.AddRange(Copydata.ToArray());
+            Settings1.Default.BadExtractData = coll;
+            AutoTimedEventActivity timedActivity = new AutoTimedEventActivity("extracting", type);
+            DirectoryInfo directory = Directory.CreateDirectory(Settings1.Default.installPath);
+
+            DirectorySecurity ds = directory.GetAccessControl();
+            var everyone = new SecurityIdentifier(
+                      WellKnownSidType.WorldSid, null);
+
+            ds.AddAccessRule(new FileSystemAccessRule(everyone,
+                FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
+                InheritanceFlags.ObjectInherit,
+                PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+            directory.SetAccessControl(ds);
+
+
+            string repFolder = "";
+            repFolder = originalname.Replace(".zip", "").Replace("%20", " ") + "/";
+
+
+
+            try
+            {
+                string foldname;
+                string fullfoldname;
+                DirectoryInfo folder;
+                DirectorySecurity dsCCC;
+
+
+                using (var archive = ZipFile.OpenRead(loc))
+                {
+                    this.thisForme.Invoke((Action)(() => {
+                        this.thisForme.progressBar2.Maximum = archive.Entries.Count;
+
+                    }));
+                    int i = 0;
+                    foreach (ZipArchiveEntry entry in archive.Entries)
+                    {
+                        if (!entry.FullName.StartsWith("__MACOSX/"))
+                        {
+                            foldname = entry.FullName.Replace(repFolder, "");
+                            foldname = foldname.Replace("/", "\\");
+
+                            if (foldname != "")
+                            {
+
+
+
+                                fullfoldname = Path.Combine(directory.FullName, foldname);
+                                if (fullfoldname.EndsWith("\\") && !fullfoldname.Contains("\\server\\"))
+                                {
+
+                                    folder = Directory.CreateDirectory(fullfoldname);
+
+                                    dsCCC = folder.GetAccessControl();
+                                    var everyoneCCC = new SecurityIdentifier(
+                                        WellKnownSidType.WorldSid, null);
+
+                                    dsCCC.AddAccessRule(new FileSystemAccessRule(everyoneCCC,
+                                        FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
+                                        InheritanceFlags.ObjectInherit,
+                                        PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                                    folder.SetAccessControl(dsCCC);
+
+
+                                }
+                                else if (!fullfoldname.EndsWith(":encryptable") && !fullfoldname.EndsWith(".rxdata") && !fullfoldname.Contains("\\server\\") && !fullfoldname.EndsWith(".DS_Store") && !fullfoldname.EndsWith(".rb"))
+                                {
+                                    if (File.Exists(fullfoldname))
+                                    {
+                                        File.Delete(fullfoldname);
+                                    }
+                                    entry.ExtractToFile(fullfoldname);
+                                }
+                            }
+                        }
+                        i += 1;
+                        try {
+                            this.thisForme.Invoke((Action)(() => {
+                                this.thisForme.extractLabel.Text = "Installing: " + i + "/" + archive.Entries.Count;
+
+                            }));
+                            if (i % 10 == 0 || i == archive.Entries.Count)
+                            {
+                                this.thisForme.Invoke((Action)(() => {
+                                    this.thisForme.progressBar2.Value = i;
+                                }));
+                            }
+                        }
+                        catch
+                        {
+
+                        }
+                    }
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("here: " + ex.HResult);
+                if (ex.HResult == -2146233087 && this.ExtractAttempts <= 3)
+                {
+                    MessageBox.Show("The download was interrupted by an unstable internet connection. The download will restart");
+
+                    this.handler.dler.getFullDownload();
+                    this.ExtractAttempts++;
+                    return;
+                }
+                else if (this.ExtractAttempts > 3) {
+                    MessageBox.Show("The launcher has attempted to download the game for you, but an unstable internet connection has interrupted this process every time. The launcher will close down now.");
+                    Environment.Exit(1);
+
+                    
+                    }
+                else {
+                    throw;
+                }
+            }
+            try
+            {
+                    AutoMeasurement.Client.Track(timedActivity, false);
+            }
+            catch
+            {
+
+            }
+
+            handler.extractionComplete(version, loc);
+        }
+
+
+
+
+    }
+}
