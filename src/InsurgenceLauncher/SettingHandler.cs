@@ -53,7 +53,16 @@ namespace InsurgenceLauncher.Core
 
 
     }
-    class Settings
+    class SettingSaveClass
     {
+        public string installPath { get; set; }
+        public string installedVersion { get; set; }
+        public bool installFonts { get; set; }
+        public bool badDownload { get; set; }
+        public bool badExtract { get; set; }
+        public string BadType { get; set; }
+        public System.Collections.Specialized.StringCollection BadExtractData { get; set; }
+        public bool Analytics { get; set; }
+        public bool outdatedLauncherWarning { get; set; }
     }
 }
