@@ -40,7 +40,7 @@ namespace InsurgenceLauncher
     public class downloader
     {
 
-        public string webURL = "https://launcher-updates.example/releases/releases.json";
+        public string webURL = Settings1.Default.updateServer + "releases/releases.json";
         public InsurVersion newestversion;
         public string gDirectory;
         public long fullSize;
@@ -67,7 +67,7 @@ namespace InsurgenceLauncher
 
             string dlLoc = directory.FullName + "\\fullzipped.zip";
             WebClient client = new WebClient();
-            client.OpenRead(fullDLURL);
+            client.OpenRead(fullDLURL).Close();
             fullSize = Convert.ToInt64(client.ResponseHeaders["Content-Length"]);
             Thread a = new Thread(() =>
             {
@@ -93,7 +93,7 @@ namespace InsurgenceLauncher
 
             string dlLoc = directory.FullName + "\\patchzipped.zip";
             WebClient client = new WebClient();
-            client.OpenRead(patchURL);
+            client.OpenRead(patchURL).Close();
             fullSize = Convert.ToInt64(client.ResponseHeaders["Content-Length"]);
             Thread a = new Thread(() =>
             {
@@ -181,7 +181,7 @@ namespace InsurgenceLauncher
         public List<InsurVersion> getAllVersions()
         {
 
-            string URL = "https://launcher-updates.example/releases/releases.json";
+            string URL = Settings1.Default.updateServer + "releases/releases.json";
 
 
             HttpWebRequest webrequest = (HttpWebRequest)WebRequest.Create(URL);

@@ -32,15 +32,21 @@ namespace InsurgenceLauncher
             AutoTimedEventActivity timedActivity = new AutoTimedEventActivity("extracting", type);
             DirectoryInfo directory = Directory.CreateDirectory(Settings1.Default.installPath);
 
-            DirectorySecurity ds = directory.GetAccessControl();
-            var everyone = new SecurityIdentifier(
-                      WellKnownSidType.WorldSid, null);
+            try
+            {
+                DirectorySecurity ds = directory.GetAccessControl();
+                var everyone = new SecurityIdentifier(
+                          WellKnownSidType.WorldSid, null);
 
-            ds.AddAccessRule(new FileSystemAccessRule(everyone,
-                FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
-                InheritanceFlags.ObjectInherit,
-                PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
-            directory.SetAccessControl(ds);
+                ds.AddAccessRule(new FileSystemAccessRule(everyone,
+                    FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
+                    InheritanceFlags.ObjectInherit,
+                    PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                directory.SetAccessControl(ds);
+            }
+            catch (PlatformNotSupportedException)
+            {
+            }
 
 
             string repFolder = "";
@@ -81,15 +87,21 @@ namespace InsurgenceLauncher
 
                                     folder = Directory.CreateDirectory(fullfoldname);
 
-                                    dsCCC = folder.GetAccessControl();
-                                    var everyoneCCC = new SecurityIdentifier(
-                                        WellKnownSidType.WorldSid, null);
+                                    try
+                                    {
+                                        dsCCC = folder.GetAccessControl();
+                                        var everyoneCCC = new SecurityIdentifier(
+                                            WellKnownSidType.WorldSid, null);
 
-                                    dsCCC.AddAccessRule(new FileSystemAccessRule(everyoneCCC,
-                                        FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
-                                        InheritanceFlags.ObjectInherit,
-                                        PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
-                                    folder.SetAccessControl(dsCCC);
+                                        dsCCC.AddAccessRule(new FileSystemAccessRule(everyoneCCC,
+                                            FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
+                                            InheritanceFlags.ObjectInherit,
+                                            PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                                        folder.SetAccessControl(dsCCC);
+                                    }
+                                    catch (PlatformNotSupportedException)
+                                    {
+                                    }
 
 
                                 }
@@ -128,7 +140,7 @@ namespace InsurgenceLauncher
             catch (Exception ex)
             {
                 Console.WriteLine("here: " + ex.HResult);
-                if (ex.HResult == -2146233087 && this.ExtractAttempts <= 3)
+                if ((ex.HResult == -2146233087 || ex is InvalidDataException) && this.ExtractAttempts <= 3)
                 {
                     MessageBox.Show("The download was interrupted by an unstable internet connection. The download will restart");
 

@@ -16,7 +16,7 @@ namespace InsurgenceLauncher.Design
     }
     public class PromoImagesInit
     {
-        private string datalink = "https://launcher-updates.example/limages/limages.json";
+        private string datalink = Settings1.Default.updateServer + "limages/limages.json";
 
         public List<promoImage> imgData = new List<promoImage>();
         mainForm thisForme;
