@@ -28,7 +28,7 @@ namespace InsurgenceLauncher.Design
             this.thisForme = form__;
             try
             {
-                promopath = Path.GetTempPath() + "Pokemon Insurgence\\promo\\";
+                promopath = Path.Combine(Path.GetTempPath(), "Pokemon Insurgence", "promo") + Path.DirectorySeparatorChar;
                 Directory.CreateDirectory(promopath); //create promo path
                 this.imgData = this.getData();
                 this.downloadImages();
