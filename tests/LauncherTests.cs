@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using InsurgenceLauncher.Core;
 using InsurgenceLauncher.Design;
@@ -45,11 +46,13 @@ namespace InsurgenceLauncher.Tests
     public class StartTests
     {
         [Fact]
-        public void ResolverLoadsAnEmbeddedLibraryAndTheWindowHasItsControls()
+        public void ResolverLoadsOnlyEmbeddedLibrariesAndTheWindowHasItsControls()
         {
             Assembly library = DLLs.CurrentDomain_AssemblyResolve(null, new ResolveEventArgs("CSharpAnalytics.Net45, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"));
             Assert.Equal("CSharpAnalytics.Net45", library.GetName().Name);
             Assert.Equal("", library.Location);
+            // The runtime also asks for what is not embedded, such as satellite resources: the resolver leaves those.
+            Assert.Null(DLLs.CurrentDomain_AssemblyResolve(null, new ResolveEventArgs("InsurgenceLauncher.resources, Version=1.0.0.0, Culture=de, PublicKeyToken=null")));
 
             using (var form = new mainForm())
             {
@@ -194,13 +197,27 @@ namespace InsurgenceLauncher.Tests
             Launcher.NewInstallPath();
             using (var form = new mainForm())
             {
+                // The strip runs on a background thread and its timer on another, off the window's thread:
+                // run it so, with the window's handles made and cross-thread calls checked.
+                IntPtr[] handles = { form.Handle, form.promoImage.Handle };
+                void offWindowThread(Action work)
+                {
+                    Control.CheckForIllegalCrossThreadCalls = true;
+                    Task task = Task.Run(work);
+                    while (!task.IsCompleted)
+                    {
+                        Application.DoEvents();
+                    }
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                    task.Wait();
+                }
                 var promo = new PromoImagesInit();
-                promo.initializer(form);
+                offWindowThread(() => promo.initializer(form));
                 Assert.True(File.Exists(promo.promopath + "first.png"));
                 Assert.True(File.Exists(promo.promopath + "second.png"));
                 Assert.Equal(Color.FromArgb(178, 34, 34), ((Bitmap)form.promoImage.Image).GetPixel(0, 0));
 
-                promo.imageLoop(null, EventArgs.Empty);
+                offWindowThread(() => promo.imageLoop(null, EventArgs.Empty));
                 Assert.Equal(Color.FromArgb(30, 60, 150), ((Bitmap)form.promoImage.Image).GetPixel(0, 0));
                 promo.imageLoop(null, EventArgs.Empty);
                 Assert.Equal(0, promo.currentActive);

@@ -23,6 +23,9 @@ namespace InsurgenceLauncher.Core{
                 if (_libs.ContainsKey(dllName))
                         return _libs[dllName];
 
+                if (DllResourceName(dllName + ".dll") == string.Empty)
+                        return null;
+
                 using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(DllResourceName(dllName + ".dll")))
                 {
                     var buffer = new BinaryReader(stream).ReadBytes((int)stream.Length);

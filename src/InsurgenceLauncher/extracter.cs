@@ -35,10 +35,9 @@ namespace InsurgenceLauncher
             try
             {
                 DirectorySecurity ds = directory.GetAccessControl();
-                var everyone = new SecurityIdentifier(
-                          WellKnownSidType.WorldSid, null);
+                var user = WindowsIdentity.GetCurrent().User;
 
-                ds.AddAccessRule(new FileSystemAccessRule(everyone,
+                ds.AddAccessRule(new FileSystemAccessRule(user,
                     FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
                     InheritanceFlags.ObjectInherit,
                     PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
@@ -82,7 +81,7 @@ namespace InsurgenceLauncher
 
 
                                 fullfoldname = Path.Combine(directory.FullName, foldname);
-                                if (fullfoldname.EndsWith("\\") && !fullfoldname.Contains("\\server\\"))
+                                if (fullfoldname.EndsWith("\\") && !fullfoldname.Contains("\\server\\") && this.insideFolder(fullfoldname, directory))
                                 {
 
                                     folder = Directory.CreateDirectory(fullfoldname);
@@ -90,10 +89,9 @@ namespace InsurgenceLauncher
                                     try
                                     {
                                         dsCCC = folder.GetAccessControl();
-                                        var everyoneCCC = new SecurityIdentifier(
-                                            WellKnownSidType.WorldSid, null);
+                                        var userCCC = WindowsIdentity.GetCurrent().User;
 
-                                        dsCCC.AddAccessRule(new FileSystemAccessRule(everyoneCCC,
+                                        dsCCC.AddAccessRule(new FileSystemAccessRule(userCCC,
                                             FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
                                             InheritanceFlags.ObjectInherit,
                                             PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
@@ -105,7 +103,7 @@ namespace InsurgenceLauncher
 
 
                                 }
-                                else if (!fullfoldname.EndsWith(":encryptable") && !fullfoldname.EndsWith(".rxdata") && !fullfoldname.Contains("\\server\\") && !fullfoldname.EndsWith(".DS_Store") && !fullfoldname.EndsWith(".rb"))
+                                else if (!fullfoldname.EndsWith(":encryptable") && !fullfoldname.EndsWith(".rxdata") && !fullfoldname.Contains("\\server\\") && !fullfoldname.EndsWith(".DS_Store") && !fullfoldname.EndsWith(".rb") && this.insideFolder(fullfoldname, directory))
                                 {
                                     if (File.Exists(fullfoldname))
                                     {
@@ -168,6 +166,11 @@ namespace InsurgenceLauncher
             }
 
             handler.extractionComplete(version, loc);
+        }
+
+        bool insideFolder(string path, DirectoryInfo folder)
+        {
+            return Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar)).StartsWith(folder.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal);
         }
 
 

@@ -94,7 +94,9 @@ namespace InsurgenceLauncher.Design
             string name = this.imgData[num].name;
 
             System.Drawing.Image image = System.Drawing.Image.FromFile(promopath + name + ".png");
-            this.thisForme.promoImage.Image = image;
+            this.thisForme.Invoke((Action)(() => {
+                this.thisForme.promoImage.Image = image;
+            }));
 
 
         }
