@@ -23,10 +23,11 @@ namespace InsurgenceLauncher.Core{
                 if (_libs.ContainsKey(dllName))
                         return _libs[dllName];
 
-                if (DllResourceName(dllName + ".dll") == string.Empty)
+                var resourceName = DllResourceName(dllName + ".dll");
+                if (resourceName == string.Empty)
                         return null;
 
-                using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(DllResourceName(dllName + ".dll")))
+                using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
                 {
                     var buffer = new BinaryReader(stream).ReadBytes((int)stream.Length);
                     assembly = Assembly.Load(buffer);
