@@ -38,12 +38,12 @@ namespace InsurgenceLauncher.Core{
 
             }
 
-        private static string DllResourceName(string ddlName)
+        private static string DllResourceName(string dllName)
         {
             var resourceName = string.Empty;
             foreach (var assemblyResourceName in Assembly.GetExecutingAssembly().GetManifestResourceNames())
             {
-                if (assemblyResourceName.EndsWith(ddlName))
+                if (assemblyResourceName.EndsWith(dllName))
                 {
                     resourceName = assemblyResourceName;
                     break;

@@ -9,10 +9,10 @@ namespace InsurgenceLauncher.Core
 
         public static void readSettings()
         {
-            string directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pokemon Insurgence", "settings.json");
-            if (File.Exists(directory))
+            string settingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pokemon Insurgence", "settings.json");
+            if (File.Exists(settingsFile))
             {
-                string jsonval = File.ReadAllText(directory);
+                string jsonval = File.ReadAllText(settingsFile);
                 SettingSaveClass SSC = JsonConvert.DeserializeObject<SettingSaveClass>(jsonval);
                 Settings1.Default.installPath = SSC.installPath;
                 Settings1.Default.installedVersion = SSC.installedVersion;

@@ -30,9 +30,9 @@ namespace InsurgenceLauncher.Core
                     return false;
                 }
             }
-            string[] hi = File.ReadAllLines(path + "/Game.ini");
-            string title_a = hi[3].Replace("Title=", "");
-            if (title_a != "Pokemon Insurgence")
+            string[] gameIni = File.ReadAllLines(path + "/Game.ini");
+            string title = gameIni[3].Replace("Title=", "");
+            if (title != "Pokemon Insurgence")
             {
                 MessageBox.Show("A different game than Insurgence is in your installation folder. To prevent overriding, please make sure to select an installation folder where only Insurgence is located");
                 return false;

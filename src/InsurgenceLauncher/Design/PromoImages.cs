@@ -23,9 +23,9 @@ namespace InsurgenceLauncher.Design
         public string promopath;
         public int currentActive = -1;
 
-        public void initializer(mainForm form__)
+        public void initializer(mainForm form)
         {
-            this.thisForme = form__;
+            this.thisForme = form;
             try
             {
                 promopath = Path.Combine(Path.GetTempPath(), "Pokemon Insurgence", "promo") + Path.DirectorySeparatorChar;
