@@ -48,17 +48,16 @@ namespace InsurgenceLauncher
             }
 
 
-            string repFolder = "";
-            repFolder = originalname.Replace(".zip", "").Replace("%20", " ") + "/";
+            string repFolder = originalname.Replace(".zip", "").Replace("%20", " ") + "/";
 
 
 
             try
             {
-                string foldname;
-                string fullfoldname;
+                string relativePath;
+                string fullPath;
                 DirectoryInfo folder;
-                DirectorySecurity dsCCC;
+                DirectorySecurity folderSecurity;
 
 
                 using (var archive = ZipFile.OpenRead(loc))
@@ -72,30 +71,30 @@ namespace InsurgenceLauncher
                     {
                         if (!entry.FullName.StartsWith("__MACOSX/"))
                         {
-                            foldname = entry.FullName.Replace(repFolder, "");
-                            foldname = foldname.Replace("/", "\\");
+                            relativePath = entry.FullName.Replace(repFolder, "");
+                            relativePath = relativePath.Replace("/", "\\");
 
-                            if (foldname != "")
+                            if (relativePath != "")
                             {
 
 
 
-                                fullfoldname = Path.Combine(directory.FullName, foldname);
-                                if (fullfoldname.EndsWith("\\") && !fullfoldname.Contains("\\server\\") && this.insideFolder(fullfoldname, directory))
+                                fullPath = Path.Combine(directory.FullName, relativePath);
+                                if (fullPath.EndsWith("\\") && !fullPath.Contains("\\server\\") && this.insideFolder(fullPath, directory))
                                 {
 
-                                    folder = Directory.CreateDirectory(fullfoldname);
+                                    folder = Directory.CreateDirectory(fullPath);
 
                                     try
                                     {
-                                        dsCCC = folder.GetAccessControl();
-                                        var userCCC = WindowsIdentity.GetCurrent().User;
+                                        folderSecurity = folder.GetAccessControl();
+                                        var user = WindowsIdentity.GetCurrent().User;
 
-                                        dsCCC.AddAccessRule(new FileSystemAccessRule(userCCC,
+                                        folderSecurity.AddAccessRule(new FileSystemAccessRule(user,
                                             FileSystemRights.FullControl, InheritanceFlags.ContainerInherit |
                                             InheritanceFlags.ObjectInherit,
                                             PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
-                                        folder.SetAccessControl(dsCCC);
+                                        folder.SetAccessControl(folderSecurity);
                                     }
                                     catch (PlatformNotSupportedException)
                                     {
@@ -103,13 +102,13 @@ namespace InsurgenceLauncher
 
 
                                 }
-                                else if (!fullfoldname.EndsWith(":encryptable") && !fullfoldname.EndsWith(".rxdata") && !fullfoldname.Contains("\\server\\") && !fullfoldname.EndsWith(".DS_Store") && !fullfoldname.EndsWith(".rb") && this.insideFolder(fullfoldname, directory))
+                                else if (!fullPath.EndsWith(":encryptable") && !fullPath.EndsWith(".rxdata") && !fullPath.Contains("\\server\\") && !fullPath.EndsWith(".DS_Store") && !fullPath.EndsWith(".rb") && this.insideFolder(fullPath, directory))
                                 {
-                                    if (File.Exists(fullfoldname))
+                                    if (File.Exists(fullPath))
                                     {
-                                        File.Delete(fullfoldname);
+                                        File.Delete(fullPath);
                                     }
-                                    entry.ExtractToFile(fullfoldname);
+                                    entry.ExtractToFile(fullPath);
                                 }
                             }
                         }
