@@ -69,13 +69,13 @@ namespace InsurgenceLauncher
             WebClient client = new WebClient();
             client.OpenRead(fullDLURL).Close();
             fullSize = Convert.ToInt64(client.ResponseHeaders["Content-Length"]);
-            Thread a = new Thread(() =>
+            Thread downloadThread = new Thread(() =>
             {
 
 
                 actualDownload(fullDLURL, dlLoc, "full");
             });
-            a.Start();
+            downloadThread.Start();
         }
 
         public void getPatchDownload()
@@ -95,14 +95,14 @@ namespace InsurgenceLauncher
             WebClient client = new WebClient();
             client.OpenRead(patchURL).Close();
             fullSize = Convert.ToInt64(client.ResponseHeaders["Content-Length"]);
-            Thread a = new Thread(() =>
+            Thread downloadThread = new Thread(() =>
             {
 
  
                 actualDownload(patchURL, dlLoc, "patch");
             }
           );
-            a.Start();
+            downloadThread.Start();
  
 
         }
@@ -111,10 +111,7 @@ namespace InsurgenceLauncher
         public void actualDownload(string dlPath, string locPath, string type)
         {
             AutoTimedEventActivity timedActivity = new AutoTimedEventActivity("downloads", type);
-            AppDomain currentDomain;
-            currentDomain = AppDomain.CurrentDomain;
-
-            currentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.shutdownHandle);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Program.shutdownHandle);
 
             WebClient client = new WebClient();
      
